@@ -8,11 +8,9 @@ using System.Text;
 using System.Windows.Forms;
 
 using ComCtrlsNet;
-using Telerik.WinControls.UI;
 
 using ELDENIA.ADK.UI;
 using ELDENIA.ADK.UI.BusinessClasses;
-using ELDENIA.ADK.UI.Configuration;
 using ELDENIA.ADK.UI.Editors;
 using ELDENIA.ADK.UI.Layouts;
 using ELDENIA.ADK.UI.Navigation;
@@ -22,6 +20,7 @@ using ELDENIA.ADK.UI.States;
 using ELDENIA.Arena3D.Design;
 using ELDENIA.DataStore.Engine;
 using ELDENIA.Arena.UI.Services.Visualization;
+using ELDENIA.Arena.UI.Controls;
 
 using ELDENIA.Arena.Logic;
 using ELDENIA.Arena.UI.States.Visualization;

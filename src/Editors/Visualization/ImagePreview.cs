@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
 
-using ELDENIA.ADK.UI.Controls;
-using ELDENIA.Arena.UI.Controls.ImageGallery;
 
 using ELDENIA.Arena.UI.Services.Visualization;
 

@@ -10,11 +10,6 @@ using ELDENIA.Arena.UI.Services.Visualization;
 
 namespace ELDENIA.Arena.UI.Editors.Visualization
 {
-    public delegate void SelectedItemChangedHandler(object sender, ItemSelectedArgs args);
-    public delegate void SelectedNameChangedHandler(object sender, SegmentedNameSelectedArgs args);
-    public delegate void DragItemHandler(object sender, DragItemArgs args);
-    public delegate void ObjectInsertedHandler(object sender, InsertObjectArgs args);
-
     public partial class PreviewImageControl : UserControl
     {
         private List<string> m_ImageIDs = new List<string>();

@@ -1,11 +1,9 @@
 using System;
 using System.Windows.Forms;
-using ELDENIA.ADK.UI.Drawing;
 using ELDENIA.DataStore.Engine;
 using ELDENIA.Arena.UI.Controls;
 using ELDENIA.Arena.UI.Services.Visualization;
 using ELDENIA.ADK.UI.Services;
-using ELDENIA.Arena.UI.Common.Imaging;
 
 namespace ELDENIA.Arena.UI.ToolWindows.Visualization
 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 
 using ELDENIA.ADK.UI;
-using ELDENIA.Arena.UI.Controls.ImageGallery;
 using System.Windows.Forms;
 using ELDENIA.Arena.UI.Services.Visualization;
 using ELDENIA.ADK.UI.Services;

@@ -5,8 +5,6 @@ using ELDENIA.Arena.UI.Controls;
 using ELDENIA.Arena.UI.Services.Visualization;
 using ELDENIA.ADK.UI.Services;
 using ELDENIA.ADK.UI.BusinessClasses;
-using ELDENIA.Arena.UI.Common.Imaging;
-using ELDENIA.Arena.UI.Resources;
 using ELDENIA.Arena3D.Design;
 
 namespace ELDENIA.Arena.UI.ToolWindows.Visualization

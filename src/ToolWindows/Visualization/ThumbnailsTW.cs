@@ -8,25 +8,20 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
 	using System.ComponentModel;
 	using System.Windows.Forms;
     using System.Xml;
-    using Telerik.WinControls.UI;
 
 	using ELDENIA.ADK.UI;
 	using ELDENIA.ADK.UI.BusinessClasses;
-	using ELDENIA.ADK.UI.Controls;
 	using ELDENIA.ADK.UI.Commands;
 	using ELDENIA.ADK.UI.Services;
 	using ELDENIA.ADK.UI.Registration;
 	using ELDENIA.ADK.UI.ToolWindows;
 	using ELDENIA.DataStore.Engine;
-	using ELDENIA.VisComponents;
 	using ELDENIA.Arena3D.Design;
 	using ELDENIA.Arena.UI.Controls;
-	using ELDENIA.Arena.UI.Providers;
 	using ELDENIA.Arena.UI.Visualization;
 	using ELDENIA.Arena.UI.Services.Visualization;
 	using ELDENIA.Arena.UI.Visualization.StreamConversions;
 
-	using TeUIResources = ELDENIA.Arena.UI.Properties.Resources;
 
 
 	[ToolWnd("thumbnails", "Thumbnails.htm", true, false, Shortcut.CtrlShiftN, new string[]{"Edit"})]
@@ -95,6 +90,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
 					this.cbSourcePath.SelectionChangeCommitted -= new System.EventHandler(this.cbSourcePath_SelectionChangeCommitted);
 					this.cbSourcePath.KeyUp -= new System.Windows.Forms.KeyEventHandler(this.cbSourcePath_KeyUp);
 					this.cbSourcePath.DragOver -= new System.Windows.Forms.DragEventHandler(this.cbSourcePath_DragOver);
+					this.cbSourcePath.DragDrop -= new System.Windows.Forms.DragEventHandler(this.cbSourcePath_DragDrop);
 					this.teThumbnailsCtrl.Invalidated -= new InvalidateEventHandler(this.teThumbnailsCtrl_Invalidated);
 					components.Dispose();
 				}
@@ -164,6 +160,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
             this.cbSourcePath.TabIndex = 1;
             this.cbSourcePath.SelectionChangeCommitted += new System.EventHandler(this.cbSourcePath_SelectionChangeCommitted);
             this.cbSourcePath.DragOver += new System.Windows.Forms.DragEventHandler(this.cbSourcePath_DragOver);
+            this.cbSourcePath.DragDrop += new System.Windows.Forms.DragEventHandler(this.cbSourcePath_DragDrop);
             this.cbSourcePath.KeyUp += new System.Windows.Forms.KeyEventHandler(this.cbSourcePath_KeyUp);
             // 
             // label1
@@ -626,6 +623,16 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
 				if ((items != null) && (items.Length > 0) && (string.Compare(items[0].FullClassName, typeof(SceneNodeTemplate).FullName) == 0)) {
 					e.Effect = DragDropEffects.Link;
 				}
+			}
+		}
+
+		// A dropped scene node template shows its states.
+		private void cbSourcePath_DragDrop(object sender, DragEventArgs e) {
+			DataItem[] items = DtoHelper.DataItemsFromDataObject(e.Data);
+			SceneNodeTemplate template = (items != null && items.Length > 0) ? CServiceManager.Instance.DocumentRoot.GetObjectByID(items[0].DataID) as SceneNodeTemplate : null;
+			if (template != null) {
+				cbSourcePath.Text = template.Name;
+				DisplayThumbs(template.States.Select(s => new ThumbInfo(s.Name, s.ID, ThumbInfo._SCENENODE, s.Name)).ToArray());
 			}
 		}
 		#endregion
