@@ -62,10 +62,15 @@ namespace ELDENIA.ADK.UI
 			left.Controls.Add(Toolbox);
 			Toolbox.Items.Add("State");
 			Toolbox.SelectedIndexChanged += (s, e) => SetToolboxSelection();
-			Toolbox.MouseDown += (s, e) =>
+			CStateServiceProvider.Instance.SubscribeState(ToolboxSelectionCleared, typeof(Toolbox_SelectedToggleItem));
+			CStateServiceProvider.Instance.SubscribeState(ObjectAddedOrRemoved, typeof(DataAccess_ObjectModified));
+			Point down = Point.Empty;
+			Toolbox.MouseDown += (s, e) => down = e.Location;
+			Toolbox.MouseMove += (s, e) =>
 			{
-				int i = Toolbox.IndexFromPoint(e.Location);
-				if (i >= 0 && e.Clicks == 1)
+				int i = Toolbox.IndexFromPoint(down);
+				Size drag = SystemInformation.DragSize;
+				if (e.Button == MouseButtons.Left && i >= 0 && (Math.Abs(e.X - down.X) > drag.Width || Math.Abs(e.Y - down.Y) > drag.Height))
 					Toolbox.DoDragDrop(new DataObject(typeof(ToolboxType).FullName, new ToolboxType((string)Toolbox.Items[i])), DragDropEffects.Copy);
 			};
 			ProjectTree.ItemDrag += (s, e) =>
@@ -99,6 +104,20 @@ namespace ELDENIA.ADK.UI
 		{
 			string item = Toolbox.SelectedItem as string;
 			CStateServiceProvider.Instance.SetState(item == null ? new Toolbox_SelectedToggleItem() : new Toolbox_SelectedToggleItem(item, item, (ModifierKeys & Keys.Control) != 0));
+		}
+
+		// A window that clears the toolbox selection (ESC in an editor) clears it in the list too.
+		private void ToolboxSelectionCleared(StateBase state)
+		{
+			if (!IsDisposed && ((Toolbox_SelectedToggleItem)state).Value == null && Toolbox.SelectedIndex >= 0)
+				Toolbox.SelectedIndex = -1;
+		}
+
+		private void ObjectAddedOrRemoved(StateBase state)
+		{
+			ModificationType type = ((DataAccess_ObjectModified)state).Type;
+			if (!IsDisposed && (type == ModificationType.Created || type == ModificationType.Deleted))
+				RefreshProject();
 		}
 
 		private void History(bool undo)
