@@ -691,7 +691,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
             // On the top call the base is the parent of the chosen folder, so every key starts
             // with the chosen folder's own name, e.g. "models/sub/a.dae".
             if (absPath == null)
-                absPath = Path.GetDirectoryName(di.FullName) + "\\";
+                absPath = Path.GetDirectoryName(di.FullName) + Path.DirectorySeparatorChar;
 
             // A LibraryInfo.xml in a folder may mark files to skip or give their units; it is read
             // before the folder's files so its entries already exist when the files are matched by
@@ -769,7 +769,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
                 {
                     // Library folder name is the file's folder relative to the parent of the root,
                     // with separators turned into spaces, e.g. "models\sub" becomes "models sub".
-                    string folderName = lfi.File.DirectoryName.Replace(Path.GetDirectoryName(di.FullName) + "\\", "").Replace('\\', ' ');
+                    string folderName = lfi.File.DirectoryName.Replace(Path.GetDirectoryName(di.FullName) + Path.DirectorySeparatorChar, "").Replace(Path.DirectorySeparatorChar, ' ');
                     // Several files share one directory, so the folder is created the first time
                     // and looked up afterwards.
                     if (libDoc.IsLibraryFolderNameUnique(null, folderName))
@@ -829,7 +829,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
                 
                 foreach (var kvp in arrFiles)
                 {
-                    string folderName = kvp.Value.File.DirectoryName.Replace(Path.GetDirectoryName(di.FullName) + "\\", "").Replace('\\', ' ');
+                    string folderName = kvp.Value.File.DirectoryName.Replace(Path.GetDirectoryName(di.FullName) + Path.DirectorySeparatorChar, "").Replace(Path.DirectorySeparatorChar, ' ');
                     if (libDoc.IsLibraryFolderNameUnique(null, folderName))
                         libFolder = libDoc.Folders.Add(folderName);
                     else
