@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using ELDENIA.ADK.UI;
@@ -37,6 +38,9 @@ namespace ELDENIA.Visualization.Tests
 				Shell.Dispose();
 			Shell = new ShellWindow();
 			Shell.Show();
+			// Tool windows made for the last shell went with it; the new shell gets its own.
+			if (ToolWindowsServiceProvider.Instance.ToolWindows.All.Any())
+				Shell.CreateToolWindows(typeof(GraphicStyleEditor).Assembly);
 			ExampleDocument document = ExampleDocument.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"));
 			if (!s_registered)
 			{

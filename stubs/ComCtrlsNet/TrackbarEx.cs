@@ -63,7 +63,7 @@ namespace ComCtrlsNet
 			{
 				m_min = value;
 				if (m_max < m_min) m_max = m_min;
-				SetValues(m_value1, m_value2);
+				SetValues(m_value1, m_value2, false);
 				Invalidate();
 			}
 		}
@@ -75,7 +75,7 @@ namespace ComCtrlsNet
 			{
 				m_max = value;
 				if (m_min > m_max) m_min = m_max;
-				SetValues(m_value1, m_value2);
+				SetValues(m_value1, m_value2, false);
 				Invalidate();
 			}
 		}
@@ -169,7 +169,8 @@ namespace ComCtrlsNet
 			return Math.Max(m_min, Math.Min(m_max, v));
 		}
 
-		private void SetValues(int v1, int v2)
+		// A range change clamps the values silently (as a WinForms TrackBar does); only value changes report.
+		private void SetValues(int v1, int v2, bool notify = true)
 		{
 			v1 = Clamp(v1);
 			v2 = Clamp(v2);
@@ -177,7 +178,7 @@ namespace ComCtrlsNet
 			m_value1 = v1;
 			m_value2 = v2;
 			Invalidate();
-			ValueChanged?.Invoke(this, new ValueEventArgs(new TrackbarRange(v1, v2)));
+			if (notify) ValueChanged?.Invoke(this, new ValueEventArgs(new TrackbarRange(v1, v2)));
 		}
 
 		private void MoveSelected(int v)

@@ -403,10 +403,13 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
                             CReports.ReportError(e);
                         }
                     } // end foreach
-                    thumbsToBeLoadedCount = files.Count;
-                    if (thumbsToBeLoadedCount > 0)
+                    // Only the states shown by a mesh get a snapshot, so only they are waited for.
+                    thumbsToBeLoadedCount = files.Count(f => f.Mesh != null && f.Mesh.ResourceFile.Type == ResourceType.Mesh);
+                    if (thumbsToBeLoadedCount == 0)
+                        StatusBarServiceProvider.Instance.ResetStatus();
+                    if (files.Count > 0)
                     {
-                        loadedCount = thumbsToBeLoadedCount;
+                        loadedCount = files.Count;
                         int previewSize = GraphicResourceProvider.GetSize(this.PreviewImageSize);
                         foreach (SceneNodeState rf in files)
                         {
