@@ -49,6 +49,8 @@ namespace ELDENIA.Arena3D.Design
 			}
 		}
 
+		private static readonly object s_workerLock = new object();
+
 		/// <summary>
 		/// Renders on a ThreadPool thread and calls <paramref name="callback"/>(id, bitmap) from that
 		/// worker thread. When rendering fails the bitmap is null. An exception thrown by the
@@ -60,22 +62,27 @@ namespace ELDENIA.Arena3D.Design
 				throw new ArgumentNullException("callback");
 			ThreadPool.QueueUserWorkItem(delegate
 			{
-				Bitmap bmp = null;
-				try
+				// One snapshot at a time: Mono's Control.BeginInvoke, which callers use to get back to
+				// the UI thread, corrupts its heap when called from two threads at once.
+				lock (s_workerLock)
 				{
-					bmp = Render(name, content, width, height, frame, backColor);
-				}
-				catch (Exception ex)
-				{
-					Trace.WriteLine("SnapshotRenderer: rendering '" + name + "' failed: " + ex.Message);
-				}
-				try
-				{
-					callback(id, bmp);
-				}
-				catch (Exception ex)
-				{
-					Trace.WriteLine("SnapshotRenderer: the callback for '" + id + "' failed: " + ex);
+					Bitmap bmp = null;
+					try
+					{
+						bmp = Render(name, content, width, height, frame, backColor);
+					}
+					catch (Exception ex)
+					{
+						Trace.WriteLine("SnapshotRenderer: rendering '" + name + "' failed: " + ex.Message);
+					}
+					try
+					{
+						callback(id, bmp);
+					}
+					catch (Exception ex)
+					{
+						Trace.WriteLine("SnapshotRenderer: the callback for '" + id + "' failed: " + ex);
+					}
 				}
 			});
 		}
