@@ -59,8 +59,8 @@ namespace ELDENIA.Visualization.Example
 		public static ExampleDocument Open(string dataFolder)
 		{
 			ExampleDocument d = new ExampleDocument();
-			d.Build(dataFolder);
 			CDataAccessServiceProvider.Instance.Open(d.Root, new BCVisualization(d.Visualization));
+			d.Build(dataFolder);
 			return d;
 		}
 
@@ -79,8 +79,6 @@ namespace ELDENIA.Visualization.Example
 			AddResource(dataFolder, "images/crate.png", ResourceType.Texture, 0);
 			AddResource(dataFolder, "images/grass.png", ResourceType.Texture, 0);
 			ResourceFile logo = AddResource(dataFolder, "images/logo.png", ResourceType.Image, 0);
-			foreach (SceneNodeType t in Enum.GetValues(typeof(SceneNodeType)))
-				Visualization.Library.GraphicResources.Add(Root.Add(new ResourceFile { Name = t.ToString(), Type = ResourceType.Image, IsApplicationResource = true }));
 
 			Worker = AddTemplate("Worker", SceneNodeType.Entity, "Idle", "Walk¦Left", "Walk¦Right", "Busy");
 			Worker.States[0].Mesh.ResourceFile = logo;
@@ -92,7 +90,7 @@ namespace ELDENIA.Visualization.Example
 		{
 			SceneNodeTemplate t = Root.Add(new SceneNodeTemplate { Name = name, Type = type });
 			Visualization.Templates.Add(t);
-			ResourceFile picture = Visualization.Library.GraphicResources.First(r => r.IsApplicationResource && r.Name == type.ToString());
+			ResourceFile picture = BCSceneNodeTemplateRoot.GetApplicationResource(type);
 			foreach (string s in states)
 				t.States.Add(Root.Add(new SceneNodeState { Name = s, OwnerID = t.ID, Mesh = new Mesh { ResourceFile = picture } }));
 			return t;

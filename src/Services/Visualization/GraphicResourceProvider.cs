@@ -70,7 +70,7 @@ namespace ELDENIA.Arena.UI.Services.Visualization
 			byte[] content = File.ReadAllBytes(fileName);
 			if (HasExtension(fileName, MESH_EXTENSIONS_SUPPORTED))
 			{
-				MeshFileInfo mesh = MeshFileInfo.Read(fileName);
+				MeshFileInfo mesh = MeshFileInfo.Read(content, Path.GetDirectoryName(Path.GetFullPath(fileName)));
 				info.Size = mesh.Size;
 				info.PolygonCount = mesh.PolygonCount;
 				info.NumberOfFrames = mesh.FrameCount;
@@ -79,7 +79,7 @@ namespace ELDENIA.Arena.UI.Services.Visualization
 			}
 			else
 			{
-				using (Image img = Image.FromFile(fileName))
+				using (Image img = Image.FromStream(new MemoryStream(content)))
 				{
 					info.Size = new Vector { X = img.Width, Y = img.Height };
 				}
