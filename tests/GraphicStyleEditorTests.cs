@@ -120,6 +120,13 @@ namespace ELDENIA.Visualization.Tests
 			// The editor's own current object does not come back to it as a selection.
 			SetState(new Application_CurrentObject(Root(editor)[doc.Worker.States[3].ID], editor));
 			Assert.Equal(2, ctrl.SelectedItemIndex);
+
+			// A name no state has ("Walk" with "Up"): the editor's exception reaches the message loop, the shell reports it and the selection stays.
+			Host.Reports.Clear();
+			Host.PostKey(Host.Field<ComboBox>(ctrl, "cbState2L"), Keys.Down);
+			Host.Pump();
+			Assert.Equal(new[] { "Cannot find 'Walk¦Up' in the template's states collection" }, Host.Reports);
+			Assert.Equal(2, ctrl.SelectedItemIndex);
 		}
 
 		// E3: a thumbnail dropped on a state, a project image on "drop all" (asked once), a project texture refused.
@@ -165,6 +172,9 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal(DragDropEffects.None, over(idle, DtoHelper.ToDataObject(Resource(doc, "crate.png"))));
 			Assert.Equal(DragDropEffects.Copy, over(idle, Toolbox("State")));
 			Assert.Equal(DragDropEffects.None, over("", Toolbox("State")));
+			// A state thumbnail (no bitmap or mesh extension) is refused without a report.
+			Assert.Equal(DragDropEffects.None, over(idle, Thumb(idle, ThumbInfo._SCENENODE)));
+			Assert.Empty(Host.Reports);
 
 			Host.Answer = DialogResult.No;
 			Drop(editor, "A", DtoHelper.ToDataObject(Resource(doc, "Entity")));
@@ -229,6 +239,14 @@ namespace ELDENIA.Visualization.Tests
 			Host.Pump(400);
 			Assert.Equal(new[] { 7, 15 }, new[] { idle.StartFrame, idle.EndFrame });
 			Assert.Equal(2, editor.History.Count);
+
+			// The end dragged before the start moves the start along, in one history entry that one undo takes back.
+			bar.Value2 = 3;
+			Host.Pump(400);
+			Assert.Equal(new[] { 3, 3, 3, 3 }, new[] { idle.StartFrame, idle.EndFrame, ctrl.StartFrame, ctrl.EndFrame });
+			Assert.Equal(3, editor.History.Count);
+			editor.History.Undo(editor);
+			Assert.Equal(new[] { 7, 15, 7, 15 }, new[] { idle.StartFrame, idle.EndFrame, ctrl.StartFrame, ctrl.EndFrame });
 		}
 
 		// E6: a rename, other property changes, refreshed children, a removed state and the camera view reach the editor.

@@ -72,6 +72,15 @@ namespace ELDENIA.Visualization.Tests
 			return owner.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(owner, args);
 		}
 
+		/// <summary>Queues a key press (WM_KEYDOWN) for the control in Mono's message queue, as the window system does; Pump handles it.</summary>
+		public static void PostKey(Control target, Keys key)
+		{
+			Assembly forms = typeof(Control).Assembly;
+			Type msg = forms.GetType("System.Windows.Forms.Msg");
+			forms.GetType("System.Windows.Forms.XplatUI").GetMethod("PostMessage", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null)
+				.Invoke(null, new object[] { target.Handle, Enum.ToObject(msg, 0x0100), (IntPtr)(int)key, IntPtr.Zero });
+		}
+
 		/// <summary>Lets the window handle pending messages for a while.</summary>
 		public static void Pump(int milliseconds = 50)
 		{

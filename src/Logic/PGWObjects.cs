@@ -73,25 +73,30 @@ namespace ELDENIA.Arena.Logic
 		public int FrameBegin
 		{
 			get { return State.Data.Mesh.Animation.StartFrame; }
-			set { SetFrame(true, value, true); }
+			set { SetFrame(true, value); }
 		}
 
 		public int FrameEnd
 		{
 			get { return State.Data.Mesh.Animation.EndFrame; }
-			set { SetFrame(false, value, true); }
+			set { SetFrame(false, value); }
 		}
 
-		private void SetFrame(bool begin, int value, bool record)
+		/// <summary>Keeps StartFrame &lt;= EndFrame: a frame set past the other end moves that end along, in the same action.</summary>
+		private void SetFrame(bool begin, int value)
 		{
 			MeshAnimation a = State.Data.Mesh.Animation;
-			int old = begin ? a.StartFrame : a.EndFrame;
-			if (begin)
-				a.StartFrame = value;
-			else
-				a.EndFrame = value;
-			if (record)
-				Record((begin ? "Frame begin " : "Frame end ") + value, o => ((PGWSceneNodeState)o).SetFrame(begin, old, false), o => ((PGWSceneNodeState)o).SetFrame(begin, value, false));
+			int oldStart = a.StartFrame, oldEnd = a.EndFrame;
+			int start = begin ? value : Math.Min(oldStart, value);
+			int end = begin ? Math.Max(oldEnd, value) : value;
+			SetRange(begin, start, end);
+			Record((begin ? "Frame begin " : "Frame end ") + value, o => ((PGWSceneNodeState)o).SetRange(begin, oldStart, oldEnd), o => ((PGWSceneNodeState)o).SetRange(begin, start, end));
+		}
+
+		private void SetRange(bool begin, int start, int end)
+		{
+			State.Data.Mesh.Animation.StartFrame = start;
+			State.Data.Mesh.Animation.EndFrame = end;
 			Notify(State, ModificationType.Changed, begin ? "FrameBegin" : "FrameEnd");
 		}
 	}

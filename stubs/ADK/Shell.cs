@@ -37,6 +37,12 @@ namespace ELDENIA.ADK.UI
 		/// <summary>Turns a data object of the document into its business object, for the editors.</summary>
 		public Func<object, BCObjectBase> BusinessObjectFactory { get; set; }
 
+		// An exception that escapes an event handler is reported to the user, and the program goes on.
+		static ShellWindow()
+		{
+			Application.ThreadException += (s, e) => CReports.ReportError(e.Exception);
+		}
+
 		public ShellWindow()
 		{
 			Text = "ELDENIA Arena";

@@ -44,14 +44,10 @@ namespace ELDENIA.Arena.UI.Services.Visualization
 			return fileName != null && extensions.Contains(Path.GetExtension(fileName).ToLower());
 		}
 
-		/// <summary>A bitmap is an Image resource and a .dae file a Mesh.</summary>
+		/// <summary>A bitmap is an Image resource; any other file, a .dae file among them, a Mesh.</summary>
 		public static ResourceType GetResourceTypeByFileExtension(string fileName)
 		{
-			if (HasExtension(fileName, BITMAP_EXTENSIONS_SUPPORTED))
-				return ResourceType.Image;
-			if (HasExtension(fileName, MESH_EXTENSIONS_SUPPORTED))
-				return ResourceType.Mesh;
-			throw new NotSupportedException("Unsupported file type: " + fileName);
+			return HasExtension(fileName, BITMAP_EXTENSIONS_SUPPORTED) ? ResourceType.Image : ResourceType.Mesh;
 		}
 
 		/// <summary>How a file on disk is previewed: a .dae file as a Mesh, a bitmap as a Texture.</summary>
