@@ -120,6 +120,7 @@ namespace ELDENIA.Visualization.Tests
 			foreach (string f in new[] { "cube.dae", "walker.dae", "images/crate.png", "images/grass.png", "images/logo.png" })
 				File.Copy(Path.Combine(Data, f), Path.Combine(dir, f));
 			File.Copy(Path.Combine(Data, "images/logo.png"), Path.Combine(dir, "skip.png"));
+			File.WriteAllText(Path.Combine(dir, "rusty.dae"), File.ReadAllText(Path.Combine(Data, "cube.dae")).Replace("images/crate.png", "tex/rust.jpg"));
 			File.WriteAllText(Path.Combine(dir, "notes.txt"), "x");
 			File.WriteAllText(Path.Combine(dir, "LibraryInfo.xml"), "<Library><File><Name>Walker.DAE</Name><Unit>Feet</Unit></File>"
 				+ "<File><Name>SKIP.png</Name><Ignore>true</Ignore></File><File><Name>missing.png</Name></File></Library>");
@@ -201,11 +202,11 @@ namespace ELDENIA.Visualization.Tests
 
 			Assert.StartsWith(vlb + "|", picked);
 			List<ThumbInfo> shown = Thumbs().Select(t => t.Item1).ToList();
-			Assert.Equal(new[] { "cube.dae", "walker.dae" }, shown.Select(t => t.Name).OrderBy(n => n));
+			Assert.Equal(new[] { "cube.dae", "rusty.dae", "walker.dae" }, shown.Select(t => t.Name).OrderBy(n => n));
 			Assert.Equal("[" + (shown.FindIndex(t => t.Name == "walker.dae") + 1) + "]\r\nwalker.dae\r\n24 frames", shown.First(t => t.Name == "walker.dae").ToolTip);
 			Assert.All(Thumbs(), t => Assert.Equal(ThumbInfo._LIBRARYRESOURCE, t.Item1.Tag));
 			Assert.All(Thumbs(), t => Assert.NotNull(t.Item2));
-			Assert.Equal("Thumbnails - 2 image(s)", m_tw.Caption);
+			Assert.Equal("Thumbnails - 3 image(s)", m_tw.Caption);
 			using (ThumbnailsTW restarted = new ThumbnailsTW(ToolWindowsServiceProvider.Instance))
 				Assert.Equal(new[] { picked.Split('|')[2] }, Recent(restarted, "m_BrowseLibraryItem"));
 		}
@@ -274,7 +275,7 @@ namespace ELDENIA.Visualization.Tests
 		// T6: with /debug the source box's menu packs the folder into "<name>.vlb", one library
 		// folder per directory: meshes with their measures, thumbnail and images as dependencies,
 		// then the other bitmaps as textures; LibraryInfo.xml skips and sets units; one report
-		// lists the missing file.
+		// lists the missing file; a mesh whose image is missing goes in without it.
 		[Fact]
 		public void DebugMenuCreatesALibraryFromTheFolder()
 		{
@@ -290,7 +291,9 @@ namespace ELDENIA.Visualization.Tests
 			{
 				Assert.Equal(new[] { "props", "props images" }, lib.Folders.Select(f => f.Name));
 				Dictionary<string, LibraryResource> res = lib.Folders.SelectMany(f => f.Resources).ToDictionary(r => r.Name);
-				Assert.Equal(new[] { "cube.dae", "grass.png", "logo.png", "walker.dae" }, res.Keys.OrderBy(k => k));
+				Assert.Equal(new[] { "cube.dae", "grass.png", "logo.png", "rusty.dae", "walker.dae" }, res.Keys.OrderBy(k => k));
+				// A mesh whose image is missing goes in without it.
+				Assert.Empty(res["rusty.dae"].Dependencies);
 				LibraryResource cube = res["cube.dae"], walker = res["walker.dae"];
 				Assert.Equal(new[] { ResourceType.Mesh, ResourceType.Mesh, ResourceType.Texture }, new[] { cube.Type, walker.Type, res["grass.png"].Type });
 				Assert.Equal(new object[] { 100.0, 12, UnitType.Centimeters }, new object[] { cube.Size.X, cube.PolygonCount, cube.Units });
@@ -304,7 +307,7 @@ namespace ELDENIA.Visualization.Tests
 
 		// T7: the preview size sets the thumb width and reloads the source at that size (a repaint
 		// does not); thumbs wrap to the width, re-laid out on resize only while the window is
-		// visible; hovering a thumb shows its tooltip.
+		// visible; hovering a thumb shows its tooltip; a dropped template is reloaded at the new size.
 		[Fact]
 		public void ThumbSizeAndLayoutFollowTheWindow()
 		{
@@ -333,6 +336,14 @@ namespace ELDENIA.Visualization.Tests
 			Assert.True(Thumbs()[1].Item3.Y > first.Y);
 			m_tw.Visible = true;
 			Assert.True(ctrl.PerformUpdateOnResize);
+
+			// After a template drop a size change shows its states again; a source chosen afterwards is shown as before.
+			Host.Call(m_tw, "cbSourcePath_DragDrop", Combo, new DragEventArgs(DtoHelper.ToDataObject(m_doc.Worker), 0, 0, 0, DragDropEffects.All, DragDropEffects.Link));
+			m_tw.PreviewImageSize = PreviewImageSizeType.Large;
+			Assert.Equal(m_doc.Worker.States.Select(s => s.ID), Thumbs().Select(t => t.Item1.FileID));
+			Select("Textures");
+			m_tw.PreviewImageSize = PreviewImageSizeType.Small;
+			Assert.All(Thumbs(), t => Assert.Equal(ThumbInfo._RESOURCE, t.Item1.Tag));
 		}
 
 		// Recent lists: most recent first, at most four; folders match ignoring case (moved to the

@@ -19,7 +19,7 @@
 //    child in 1.5), "file://" stripped and %-escapes decoded, as paths built as
 //    Path.GetDirectoryName(daePath).Replace('\\', '/') + "/" + relative (forward slashes); an
 //    absolute name is kept (forward slashes), a relative one with ".." is made a full path.
-//    Duplicates are listed once.
+//    Only files that exist are listed (the engine loads no others); duplicates are listed once.
 //  - Invalid XML throws XmlException; a root that is not <COLLADA> throws InvalidDataException.
 using System;
 using System.Collections.Generic;
@@ -258,7 +258,7 @@ namespace ELDENIA.Arena3D.Design
 					XmlElement reference = Children(init, "ref").FirstOrDefault();
 					string name = (reference != null ? reference.InnerText : init.InnerText).Trim();
 					string path = ResolveImagePath(name, baseFolder, dir);
-					if (path != null && !result.Contains(path, StringComparer.OrdinalIgnoreCase))
+					if (path != null && File.Exists(path) && !result.Contains(path, StringComparer.OrdinalIgnoreCase))
 						result.Add(path);
 				}
 			}

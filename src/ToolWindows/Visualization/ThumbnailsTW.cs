@@ -65,6 +65,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
 		ThumbnailsBrowseLibraryItem m_BrowseLibraryItem;
 
         ThumbnailsNavigationItem m_LastSelectedItem;
+        ThumbInfo[] m_DroppedStates;
         private System.ComponentModel.IContainer components;
 		#endregion
 
@@ -422,7 +423,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
                                 }
                             }
                         }
-                    } // if(thumbsToBeLoadedCount>0)
+                    } // if (files.Count > 0)
                     break;
                 }
 
@@ -507,7 +508,12 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
         }
 
 		private void teThumbnailsCtrl_Invalidated(object sender, EventArgs e) {
-			cbSourcePath_SelectionChangeCommitted( sender, e );
+			// After a template drop no source is selected, and the template's states are shown again.
+			if( cbSourcePath.SelectedItem == null && m_DroppedStates != null ) {
+				DisplayThumbs( m_DroppedStates );
+			} else {
+				cbSourcePath_SelectionChangeCommitted( sender, e );
+			}
 		}
 
         #endregion
@@ -565,6 +571,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
 		private void cbSourcePath_KeyUp(object sender, KeyEventArgs e) {
 			try {
 				if(e.KeyCode == Keys.Enter) {
+					m_DroppedStates = null;	// a typed source replaces a dropped template
 					ThumbnailsNavigationItem navItem = null;
 					if( cbSourcePath.SelectedItem is ThumbnailsNavigationItem ) {
 						navItem = (ThumbnailsNavigationItem)cbSourcePath.SelectedItem;
@@ -629,13 +636,15 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
 			}
 		}
 
-		// A dropped scene node template shows its states.
+		// A dropped scene node template shows its states; no source stays selected.
 		private void cbSourcePath_DragDrop(object sender, DragEventArgs e) {
 			DataItem[] items = DtoHelper.DataItemsFromDataObject(e.Data);
 			SceneNodeTemplate template = (items != null && items.Length > 0) ? CServiceManager.Instance.DocumentRoot.GetObjectByID(items[0].DataID) as SceneNodeTemplate : null;
 			if (template != null) {
+				cbSourcePath.SelectedIndex = -1;
 				cbSourcePath.Text = template.Name;
-				DisplayThumbs(template.States.Select(s => new ThumbInfo(s.Name, s.ID, ThumbInfo._SCENENODE, s.Name)).ToArray());
+				m_DroppedStates = template.States.Select(s => new ThumbInfo(s.Name, s.ID, ThumbInfo._SCENENODE, s.Name)).ToArray();
+				DisplayThumbs(m_DroppedStates);
 			}
 		}
 		#endregion
