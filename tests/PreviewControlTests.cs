@@ -365,6 +365,14 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal(200, panelR.Width);
 			ctrl.NavigationPanelWidth = 40;
 			Assert.Equal(100, ctrl.NavigationPanelWidth);
+
+			// A drag far past a quarter of the width (the splitter's own mouse handling) leaves both panels at the limit.
+			Host.Call(left, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 1, 5, 0));
+			Host.Call(left, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 400, 5, 0));
+			Host.Call(left, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 400, 5, 0));
+			Host.Pump();
+			Assert.Equal(new[] { 200, 200 }, new[] { ctrl.NavigationPanelWidth, panelR.Width });
+			Assert.True(ctrl.MinimumSize.Width <= ctrl.Width);
 		}
 
 		// P7: only with auto-resize does a smaller control narrow the panels, keeping its minimum size.

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using ELDENIA.ADK.UI.BusinessClasses;
@@ -40,17 +39,10 @@ namespace ELDENIA.ADK.UI.Editors
 		public EditMode EditorMode { get; set; }
 		public bool AutoApply { get; set; }
 
-		public event EventHandler DirtyChanged;
-
 		public bool Dirty
 		{
 			get { return m_dirty; }
-			set
-			{
-				m_dirty = value;
-				if (DirtyChanged != null)
-					DirtyChanged(this, EventArgs.Empty);
-			}
+			set { m_dirty = value; }
 		}
 
 		protected internal virtual bool BeforeInitialize() { return true; }
@@ -142,7 +134,6 @@ namespace ELDENIA.ADK.UI.Services
 		private readonly List<EditorWindow> m_open = new List<EditorWindow>();
 
 		public EditorWindow ActiveEditorWindow { get; set; }
-		public IEnumerable<EditorWindow> OpenEditors { get { return m_open; } }
 
 		public void Register(Type editorType)
 		{

@@ -27,7 +27,6 @@ namespace ELDENIA.Arena3D.Design
 		// A size compares with a number by its length.
 		public static bool operator >(Vector v, double d) { return v.Length > d; }
 		public static bool operator <(Vector v, double d) { return v.Length < d; }
-		public override string ToString() { return string.Format("{0} x {1} x {2}", X, Y, Z); }
 	}
 
 	/// <summary>A graphic resource of the document: its content and what was read from it.</summary>
@@ -83,7 +82,6 @@ namespace ELDENIA.Arena3D.Design
 		public void Add(SceneNodeState state) { m_items.Add(state); }
 		public void Insert(int index, SceneNodeState state) { m_items.Insert(index, state); }
 		public bool Remove(SceneNodeState state) { return m_items.Remove(state); }
-		public int IndexOf(SceneNodeState state) { return m_items.IndexOf(state); }
 		public IEnumerator<SceneNodeState> GetEnumerator() { return m_items.GetEnumerator(); }
 		IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 	}

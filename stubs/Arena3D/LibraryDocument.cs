@@ -103,7 +103,6 @@ namespace ELDENIA.Arena3D.Design
 					folder.Resources.AddLoaded(res);
 				}
 			}
-			doc.FileName = path;
 			doc.ReadOnly = readOnly;
 			doc.Dirty = false;
 			return doc;
@@ -116,9 +115,6 @@ namespace ELDENIA.Arena3D.Design
 			get { return m_name; }
 			set { m_name = value; }
 		}
-
-		/// <summary>The file last loaded or saved, or null for a new document.</summary>
-		public string FileName { get; private set; }
 
 		/// <summary>True when loaded read-only: <see cref="Save"/> then throws.</summary>
 		public bool ReadOnly { get; private set; }
@@ -199,7 +195,6 @@ namespace ELDENIA.Arena3D.Design
 			if (!string.IsNullOrEmpty(dir))
 				Directory.CreateDirectory(dir);
 			File.WriteAllBytes(path, buffer.ToArray());
-			FileName = path;
 			Dirty = false;
 		}
 
@@ -314,10 +309,6 @@ namespace ELDENIA.Arena3D.Design
 			m_document = document;
 		}
 
-		public int Count { get { return m_items.Count; } }
-
-		public LibraryFolder this[int index] { get { return m_items[index]; } }
-
 		/// <summary>Adds a new folder; throws ArgumentException when another folder already has
 		/// the name (case-insensitive, see IsLibraryFolderNameUnique).</summary>
 		public LibraryFolder Add(string name)
@@ -350,7 +341,7 @@ namespace ELDENIA.Arena3D.Design
 	/// <summary>A named folder of a library; its ID is kept across save and load.</summary>
 	public class LibraryFolder
 	{
-		private string m_name;
+		private readonly string m_name;
 
 		internal LibraryFolder(LibraryDocument document, string id, string name)
 		{
@@ -364,26 +355,9 @@ namespace ELDENIA.Arena3D.Design
 
 		public string ID { get; private set; }
 
-		/// <summary>Renaming to a name another folder has throws ArgumentException.</summary>
-		public string Name
-		{
-			get { return m_name; }
-			set
-			{
-				if (value == null)
-					throw new ArgumentNullException("value");
-				if (value == m_name)
-					return;
-				if (!Document.IsLibraryFolderNameUnique(this, value))
-					throw new ArgumentException(string.Format("A library folder named '{0}' already exists.", value), "value");
-				m_name = value;
-				Document.MarkDirty();
-			}
-		}
+		public string Name { get { return m_name; } }
 
 		public LibraryResourceCollection Resources { get; private set; }
-
-		public override string ToString() { return m_name ?? string.Empty; }
 	}
 
 	/// <summary>The resources of a library folder, in insertion order.</summary>
@@ -468,8 +442,6 @@ namespace ELDENIA.Arena3D.Design
 
 		public ResourceDependencyCollection Dependencies { get; private set; }
 
-		public override string ToString() { return m_name ?? string.Empty; }
-
 		internal void Changed()
 		{
 			if (Folder != null)
@@ -528,10 +500,6 @@ namespace ELDENIA.Arena3D.Design
 			m_resource = resource;
 		}
 
-		public int Count { get { return m_items.Count; } }
-
-		public ResourceDependency this[int index] { get { return m_items[index]; } }
-
 		/// <summary>Adds a dependency named by its path relative to the resource (no data yet).</summary>
 		public ResourceDependency AddResourceDependency(string name)
 		{
@@ -569,8 +537,6 @@ namespace ELDENIA.Arena3D.Design
 
 		/// <summary>The file's content; handled on Save like LibraryResource.Data.</summary>
 		public Stream Data { get { return m_data; } set { m_data = value; Resource.Changed(); } }
-
-		public override string ToString() { return m_name ?? string.Empty; }
 
 		internal void Write(XmlWriter w)
 		{

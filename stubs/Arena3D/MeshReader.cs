@@ -40,9 +40,6 @@ namespace ELDENIA.Arena3D.Design
 			Dependencies = new List<string>();
 		}
 
-		/// <summary>The file read, as given, or null when read from bytes.</summary>
-		public string FileName { get; private set; }
-
 		/// <summary>Bounding box extent of all mesh positions.</summary>
 		public Vector Size { get; private set; }
 
@@ -55,22 +52,6 @@ namespace ELDENIA.Arena3D.Design
 
 		/// <summary>Full paths (forward slashes) of the image files the mesh references.</summary>
 		public List<string> Dependencies { get; private set; }
-
-		/// <summary>Reads a .dae file; dependencies are resolved against its folder.</summary>
-		public static MeshFileInfo Read(string path)
-		{
-			if (string.IsNullOrEmpty(path))
-				throw new ArgumentNullException("path");
-			string baseFolder = Path.GetDirectoryName(path);
-			if (string.IsNullOrEmpty(baseFolder))
-				baseFolder = Path.GetDirectoryName(Path.GetFullPath(path));
-			using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
-			{
-				MeshFileInfo info = Read(fs, baseFolder);
-				info.FileName = path;
-				return info;
-			}
-		}
 
 		/// <summary>Reads .dae content; dependencies are resolved against <paramref name="baseFolder"/>
 		/// (null or empty: the current folder).</summary>

@@ -68,12 +68,6 @@ namespace TeWinControls
 			}
 		}
 
-		public int SmallChange
-		{
-			get { return m_smallChange; }
-			set { m_smallChange = value; }
-		}
-
 		public int LargeChange
 		{
 			get { return m_largeChange; }

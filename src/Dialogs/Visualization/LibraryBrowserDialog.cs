@@ -39,8 +39,6 @@ namespace ELDENIA.Arena.UI.Dialogs.Visualization
 			lstFolders.DoubleClick += (s, e) => { if (lstFolders.SelectedItem != null) { DialogResult = DialogResult.OK; } };
 		}
 
-		public string LibraryPath { get { return txtPath.Text; } }
-
 		public string SelectedLibrary
 		{
 			get

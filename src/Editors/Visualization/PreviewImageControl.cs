@@ -405,10 +405,11 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
         {
             if (!splitterUpdateFlag)
             {
-                // Setting the other splitter's SplitPosition raises its SplitterMoved. The flag
-                // stops the two handlers from mirroring each other in a loop.
+                // Both panels take the moved width within the splitters' limits, which Mono does
+                // not apply from SplitterMoving. Resizing the other panel can raise its splitter's
+                // SplitterMoved; the flag stops the two handlers from mirroring each other in a loop.
                 splitterUpdateFlag = true;
-                splitterR.SplitPosition = splitterL.SplitPosition;
+                NavigationPanelWidth = splitterL.SplitPosition;
                 UpdateControlMinSize();
                 splitterUpdateFlag = false;
             }
@@ -435,10 +436,10 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
         {
             if (!splitterUpdateFlag)
             {
-                // Same guard as on the left: keeps both navigation panels the same width without
-                // recursing.
+                // Same as on the left: keeps both navigation panels the same width, within the
+                // limits, without recursing.
                 splitterUpdateFlag = true;
-                splitterL.SplitPosition = splitterR.SplitPosition;
+                NavigationPanelWidth = splitterR.SplitPosition;
                 UpdateControlMinSize();
                 splitterUpdateFlag = false;
             }
