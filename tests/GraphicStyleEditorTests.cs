@@ -267,10 +267,12 @@ namespace ELDENIA.Visualization.Tests
 			modified("Rotation");
 			Assert.NotSame(before, Picture(ctrl).Image);
 
-			// A state inserted elsewhere: the template's change rebuilds the children and keeps the selection.
+			// A state inserted elsewhere: each change of the template rebuilds the children and keeps the selection.
 			editor.SelectStateByID(busy.ID);
 			SceneNodeState inserted = doc.Root.Add(new SceneNodeState { Name = "New", OwnerID = doc.Worker.ID, Mesh = new Mesh { ResourceFile = Resource(doc, "Entity") } });
 			doc.Worker.States.Insert(0, inserted);
+			SetState(new DataAccess_ObjectModified(editor.DataObject, ModificationType.Changed));
+			Assert.Equal(4, ctrl.SelectedItemIndex);
 			SetState(new DataAccess_ObjectModified(editor.DataObject, ModificationType.Changed));
 			Assert.Equal(4, ctrl.SelectedItemIndex);
 

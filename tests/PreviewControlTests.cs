@@ -136,6 +136,18 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal(1, ctrl.SelectedItemIndex);
 			Assert.Equal(new[] { "1", "2", "7", "6" }, selected);
 			Assert.Equal("f6", Host.Field<TextBox>(ctrl, "txtFile").Text);
+
+			// Removing the last images, or Init with none, leaves nothing selected and shows the none state.
+			ctrl.Remove("5");
+			ctrl.Remove("6");
+			Assert.Equal(-1, ctrl.SelectedItemIndex);
+			Assert.Equal("(none)", Host.Field<TextBox>(ctrl, "txtFile").Text);
+			ctrl.Init(Preview, false, "1", "2");
+			ctrl.SelectedItemIndex = 1;
+			ctrl.Init(Preview, false);
+			ctrl.Refresh();
+			Assert.Equal(-1, ctrl.SelectedItemIndex);
+			Assert.Equal("(none)", Host.Field<TextBox>(ctrl, "txtFile").Text);
 		}
 
 		// P2: out-of-range selections are ignored; Add to an empty set selects nothing; the error paths.

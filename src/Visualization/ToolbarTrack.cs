@@ -87,6 +87,9 @@ namespace ELDENIA.Arena.UI.Visualization
 		public override void OnValueChanged(EventArgs e)
 		{
 			base.OnValueChanged(e);
+			// A value set by RefreshRunSpeed only shows the document's speed.
+			if (m_refreshing)
+				return;
 
 			// Order matters here: store the speed, mark the document dirty, then broadcast
 			// ObjectModified naming the run-speed property so other views reload it.
@@ -104,7 +107,9 @@ namespace ELDENIA.Arena.UI.Visualization
 
 		public void RefreshRunSpeed()
 		{
+			m_refreshing = true;
 			this.Value = SpeedToTrack(m_rootData.Data.TimeUnitsPerFrame);
+			m_refreshing = false;
 		}
 
 		/// <summary>
@@ -178,5 +183,6 @@ namespace ELDENIA.Arena.UI.Visualization
 		private VisualStyleRenderer m_renderer;
     private CStateServiceProvider m_ssp;
 		private BCVisualization m_rootData;
+		private bool m_refreshing;
 	}
 }

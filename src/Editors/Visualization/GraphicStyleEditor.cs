@@ -315,6 +315,12 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
                 ssp.UnsubscribeState(new StateChangeHandler(ToolboxSelectedItemChanged), "Toolbox_SelectedToggleItem");
                 MenuServiceProvider.Instance.MenuItemClicked -= new Action<IMenuItem>(OnMenuItemClick);
 
+                // A tick still pending after the editor closes would read the released cache.
+                if (m_AnimScrollTimer != null)
+                {
+                    m_AnimScrollTimer.Dispose();
+                }
+
                 if (m_ImageCache != null)
                 {
                     // Images are released for every entry before the cache reference is dropped,
@@ -1017,14 +1023,14 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
         /// </summary>
         private void m_ContextRoot_ChildrenRefreshed(BCSceneNodeTemplateRoot obj)
         {
-            // store selected item
-            string[] imageIDs = m_ImageCache.Keys.ToArray();
+            // store selected item; the cache's key order need not follow the control's rows, so the
+            // ID is taken from the current context, the state shown at the selected row
             string selectedItemId = null;
 
             // check the index
-            if (previewImageCtrl.SelectedItemIndex >= 0 && imageIDs.Length > previewImageCtrl.SelectedItemIndex)
+            if (previewImageCtrl.SelectedItemIndex >= 0 && m_CurrentContext.State != null)
             {
-                selectedItemId = imageIDs[previewImageCtrl.SelectedItemIndex];
+                selectedItemId = m_CurrentContext.State.ID;
             }
 
             // refresh states

@@ -259,6 +259,7 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
             if (m_ImageIDs.Count > 0)
             {
                 m_ImageIDs.Clear();
+                m_CurrentIndex = -1;
             }
             m_ImagePreviewMethod = imagePreviewMethod;
             if (m_ImagePreviewMethod == null)
@@ -269,7 +270,7 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
 
             if (images.Length > 0)
             {
-                // With no images, the current index is left unchanged.
+                // With no images, nothing is selected.
                 m_ImageIDs.AddRange(images);
                 SelectedItemIndex = 0;
             }
@@ -325,6 +326,12 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
             {
                 m_ImageIDs.RemoveAt(i);
                 // Re-selecting clamps to the last remaining image and raises SelectedItemChanged.
+                // After the last image, nothing is selected and the none state is shown.
+                if (m_ImageIDs.Count == 0)
+                {
+                    m_CurrentIndex = -1;
+                    Refresh();
+                }
                 SelectedItemIndex = (SelectedItemIndex < m_ImageIDs.Count) ? SelectedItemIndex : m_ImageIDs.Count - 1;
             }
             else

@@ -429,11 +429,12 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
 
 				case ThumbInfo._LIBRARYFOLDER: {
 
+					LibraryDocument doc = null;
 					try {
                         // FileID holds "document path|folder ID"; child items are given "document
                         // path|resource ID" so UpdateItem can match them.
                         string[] sIDs = thumbs[0].FileID.Split('|');
-						LibraryDocument doc = LibraryDocument.LoadDocument( sIDs[0], false );
+						doc = LibraryDocument.LoadDocument( sIDs[0], false );
 						LibraryFolder folder = doc.GetObjectByID( sIDs[1] ) as LibraryFolder;
 						if( folder != null )
 						{
@@ -455,10 +456,13 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
 							thumbsToBeLoadedCount = thumbs.Length;
 							loadedCount = thumbsToBeLoadedCount;
 						}
-						// The document is not disposed when loading fails, and any failure here is
-						// dropped, leaving the view empty with the basic caption.
-						doc.Dispose();
-					} catch {
+					} catch( Exception ex ) {
+						// A failure is reported, leaving the view empty with the basic caption.
+						CReports.ReportError( ex );
+					} finally {
+						if( doc != null ) {
+							doc.Dispose();
+						}
 					}
 
 					break;
@@ -666,10 +670,11 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
                         string lblCaption = CServiceManager.Instance.ApplicationResourceReader.GetString("", "ThumbnailsTW.CreatingLibrary");
                         CProgress.ShowLabel(lblCaption, p=>
                         {
+                            LibraryDocument libDoc = null;
                             try
                             {
                                 p.Cursor = Cursors.WaitCursor;
-                                LibraryDocument libDoc = LibraryDocument.CreateDocument();
+                                libDoc = LibraryDocument.CreateDocument();
                                 libDoc.Name = di.Name;
                                 ProcessDirectory(di, libDoc);
                                 p.Label = "Saving library...";
@@ -680,10 +685,13 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
                                     libDoc.Save(Path.Combine(di.FullName, di.Name + ".vlb"));
                                 }
                                 p.Label = "Done.";
-                                libDoc.Dispose();
                             }
                             finally
                             {
+                                if (libDoc != null)
+                                {
+                                    libDoc.Dispose();
+                                }
                                 p.Cursor = Cursors.Default;
                             }
                         });
