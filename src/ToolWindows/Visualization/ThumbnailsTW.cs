@@ -512,6 +512,8 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
         }
 
 		private void teThumbnailsCtrl_Invalidated(object sender, EventArgs e) {
+			// TeThumbnailsCtrl raises its own Invalidated only when ThumbWidth changes, not on repaint,
+			// resize or UpdateItem, so the thumbnails are reloaded once at the new size.
 			// After a template drop no source is selected, and the template's states are shown again.
 			if( cbSourcePath.SelectedItem == null && m_DroppedStates != null ) {
 				DisplayThumbs( m_DroppedStates );
