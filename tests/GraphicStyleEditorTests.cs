@@ -63,7 +63,7 @@ namespace ELDENIA.Visualization.Tests
 		private static void Toggle(bool pinned) => SetState(new Toolbox_SelectedToggleItem("State", "State", pinned));
 		private static object Toggled() => ((Toolbox_SelectedToggleItem)CStateServiceProvider.Instance.GetState(typeof(Toolbox_SelectedToggleItem))).Value;
 
-		// E1: the shell's open is refused by the edition check; behind it the states show label, names, file and default pictures.
+		// The shell's open is refused by the edition check; behind it the states show label, names, file and default pictures.
 		[Fact]
 		public void InitializeShowsTheTemplatesStates()
 		{
@@ -92,7 +92,7 @@ namespace ELDENIA.Visualization.Tests
 			conveyor.Dispose();
 		}
 
-		// E2: a state is selected from the project tree, by the arrows, by name and by navigation; this sets trackbar and current object.
+		// A state is selected from the project tree, by the arrows, by name and by navigation; this sets trackbar and current object.
 		[Fact]
 		public void StatesAreSelectedByTreeButtonsNamesAndNavigation()
 		{
@@ -129,7 +129,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal(2, ctrl.SelectedItemIndex);
 		}
 
-		// E3: a thumbnail dropped on a state, a project image on "drop all" (asked once), a project texture refused.
+		// A thumbnail dropped on a state, a project image on "drop all" (asked once), a project texture refused.
 		[Fact]
 		public void DroppedImagesAreAssignedToStates()
 		{
@@ -155,7 +155,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Same(logo, busy.Mesh.ResourceFile);
 		}
 
-		// E3 rules: drag-over accepts image thumbnails, project images and toolbox items, on an item only; "No" cancels a drop on all.
+		// Drag-over accepts image thumbnails, project images and toolbox items, on an item only; "No" cancels a drop on all.
 		[Fact]
 		public void DragOverEffectsAndDropAllRefusal()
 		{
@@ -182,7 +182,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal(0, editor.History.Count);
 		}
 
-		// E4: a dropped toolbox item and a click in insert mode add states; ESC and a menu click end insert mode.
+		// A dropped toolbox item and a click in insert mode add states; ESC and a menu click end insert mode.
 		[Fact]
 		public void StatesAreAddedFromTheToolbox()
 		{
@@ -214,7 +214,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Null(Toggled());
 		}
 
-		// E5: a thumb move writes FrameBegin (then FrameEnd) once, 200 ms later, and the preview is drawn again.
+		// A thumb move writes FrameBegin (then FrameEnd) once, 200 ms later, and the preview is drawn again.
 		[Fact]
 		public void TrackbarWritesTheAnimationRangeAfterTheDelay()
 		{
@@ -249,7 +249,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal(new[] { 7, 15, 7, 15 }, new[] { idle.StartFrame, idle.EndFrame, ctrl.StartFrame, ctrl.EndFrame });
 		}
 
-		// E6: a rename, other property changes, refreshed children, a removed state and the camera view reach the editor.
+		// A rename, other property changes, refreshed children, a removed state and the camera view reach the editor.
 		[Fact]
 		public void ModelChangesReachTheEditor()
 		{
@@ -286,7 +286,7 @@ namespace ELDENIA.Visualization.Tests
 			SetState(new StyleClassEditor_View(CameraViewType.Perspective));
 		}
 
-		// E7: undo and redo as the Edit menu does them; Dirty follows the applied index; ApplyChanges broadcasts the template.
+		// Undo and redo as the Edit menu does them; Dirty follows the applied index; ApplyChanges broadcasts the template.
 		[Fact]
 		public void UndoRedoAndApplyChanges()
 		{
@@ -324,7 +324,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Same(Root(editor).PGWObject, editor.GetContextByRootPath(new ActionHistoryPath(doc.Worker.ID.ToUpper())));
 		}
 
-		// E7 rule: when a new action drops undone ones, an applied index beyond the history falls back to -1.
+		// When a new action drops undone ones, an applied index beyond the history falls back to -1.
 		[Fact]
 		public void AppliedIndexFallsBackAfterGlobalReset()
 		{
@@ -342,7 +342,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.False(editor.Dirty);
 		}
 
-		// E8: the navigation panel width is stored when the editor closes and comes back in the next one.
+		// The navigation panel width is stored when the editor closes and comes back in the next one.
 		[Fact]
 		public void NavigationPanelWidthIsKept()
 		{
@@ -355,7 +355,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal(150, Ctrl(Host.OpenEditor(doc, doc.Worker)).NavigationPanelWidth);
 		}
 
-		// E9: F1 asks for the editor's help topic; activating the editor brings the Thumbnails window to the front.
+		// F1 asks for the editor's help topic; activating the editor brings the Thumbnails window to the front.
 		[Fact]
 		public void HelpTopicAndThumbnailsOnActivation()
 		{

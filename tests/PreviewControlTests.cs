@@ -49,7 +49,7 @@ namespace ELDENIA.Visualization.Tests
 			return c.B > c.R;
 		}
 
-		// P1: the right arrow moves the selection; the ends grey out.
+		// The right arrow moves the selection; the ends grey out.
 		[Fact]
 		public void NavigationButtonsMoveTheSelection()
 		{
@@ -69,7 +69,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal("n2", left.NavigationTitle);
 		}
 
-		// P1: large picture in the middle, medium ones at the sides; defaults for a missing picture,
+		// Large picture in the middle, medium ones at the sides; defaults for a missing picture,
 		// the transporter placeholder below 3 states; blue arrows only where one can move.
 		[Fact]
 		public void PreviewsFallBackToDefaultsAndTheTransporterPlaceholder()
@@ -112,7 +112,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.False(BlueArrow(right));
 		}
 
-		// P2: Init selects the first; UpdateImageSet keeps the selection by ID silently; Add does not
+		// Init selects the first; UpdateImageSet keeps the selection by ID silently; Add does not
 		// move it; Remove clamps and reports.
 		[Fact]
 		public void ImageSetChangesKeepTheSelection()
@@ -150,7 +150,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal("(none)", Host.Field<TextBox>(ctrl, "txtFile").Text);
 		}
 
-		// P2: out-of-range selections are ignored; Add to an empty set selects nothing; the error paths.
+		// Out-of-range selections are ignored; Add to an empty set selects nothing; the error paths.
 		[Fact]
 		public void SelectionRulesAndErrorPaths()
 		{
@@ -173,7 +173,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Throws<NullReferenceException>(() => ctrl.Init(null, false, "1"));
 		}
 
-		// P3: choosing a name reports it (level 1 alone, or both levels); refilling reports nothing.
+		// Choosing a name reports it (level 1 alone, or both levels); refilling reports nothing.
 		[Fact]
 		public void ChoosingANameRaisesSelectedNameChanged()
 		{
@@ -194,7 +194,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal(new[] { "n1/", "n1/m1" }, names);
 		}
 
-		// P4: a drag over / drop on the picture names the selected item, on "drop all" "A"; the
+		// A drag over / drop on the picture names the selected item, on "drop all" "A"; the
 		// handler decides the effect.
 		[Fact]
 		public void DragAndDropReachTheOwner()
@@ -219,7 +219,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal(new[] { "over 2", "drop 2False", "over A", "drop ATrue" }, events);
 		}
 
-		// P4: refused without a handler, when read-only, and (on the picture only) without a selection.
+		// Refused without a handler, when read-only, and (on the picture only) without a selection.
 		[Fact]
 		public void DragIsRefusedWithoutHandlerSelectionOrWriteAccess()
 		{
@@ -251,7 +251,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Single(events);
 		}
 
-		// P5: insert mode shows a cross; a click inserts; single insert ends the mode, multi keeps it.
+		// Insert mode shows a cross; a click inserts; single insert ends the mode, multi keeps it.
 		[Fact]
 		public void InsertModeClicksRaiseObjectInserted()
 		{
@@ -275,7 +275,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal(new[] { "StateFalse", "StateTrue", "StateTrue" }, inserted);
 		}
 
-		// P5: combo changes made by ObjectInserted handlers are not reported, the click itself reports
+		// Combo changes made by ObjectInserted handlers are not reported, the click itself reports
 		// the name (with or without an insert); read-only refuses insert mode.
 		[Fact]
 		public void InsertModeRules()
@@ -300,7 +300,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal(new[] { "insert", "name n3", "name n3" }, events);
 		}
 
-		// P6: mouse and keys move the selected thumb and reach the owner; the code's own changes do not.
+		// Mouse and keys move the selected thumb and reach the owner; the code's own changes do not.
 		[Fact]
 		public void TrackbarUserMovesRaiseFrameChanged()
 		{
@@ -335,7 +335,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal(new[] { "5-200", "5-" + end, "5-" + (end - 1) }, frames);
 		}
 
-		// P6: shrinking FramesCount below the range clamps it without reporting a user move.
+		// Shrinking FramesCount below the range clamps it without reporting a user move.
 		[Fact]
 		public void FramesCountClampsTheRangeSilently()
 		{
@@ -352,7 +352,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal(0, frameChanges);
 		}
 
-		// P7: splitters stay within 100..Width/4 and mirror each other; NavigationPanelWidth clamps.
+		// Splitters stay within 100..Width/4 and mirror each other; NavigationPanelWidth clamps.
 		[Fact]
 		public void NavigationPanelWidthFollowsTheSplittersWithinLimits()
 		{
@@ -387,7 +387,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.True(ctrl.MinimumSize.Width <= ctrl.Width);
 		}
 
-		// P7: only with auto-resize does a smaller control narrow the panels, keeping its minimum size.
+		// Only with auto-resize does a smaller control narrow the panels, keeping its minimum size.
 		[Fact]
 		public void AutoResizeKeepsTheMinimumSize()
 		{
@@ -406,7 +406,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal(new Size(820, 250), ctrl.MinimumSize);
 		}
 
-		// P8: the width is stored under the control's name and restored from it; no item, no change.
+		// The width is stored under the control's name and restored from it; no item, no change.
 		[Fact]
 		public void LayoutStoresAndRestoresTheWidth()
 		{

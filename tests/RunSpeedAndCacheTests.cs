@@ -47,7 +47,7 @@ namespace ELDENIA.Visualization.Tests
 			return doc.Visualization.Library.GraphicResources.First(r => r.Name == name);
 		}
 
-		// R1: the track shows the document's speed; a key move writes the speed, marks the document dirty and
+		// The track shows the document's speed; a key move writes the speed, marks the document dirty and
 		// broadcasts the change (ignored by the track); an outside change moves it; the tooltip comes from the strings.
 		[Fact]
 		public void RunSpeedTrackWritesAndFollowsTheDocumentSpeed()
@@ -90,7 +90,7 @@ namespace ELDENIA.Visualization.Tests
 			}
 		}
 
-		// R1 rule: speed = 0.00001 * 1.25^(track + 20) capped at 100, and SpeedToTrack inverts it on every step,
+		// speed = 0.00001 * 1.25^(track + 20) capped at 100, and SpeedToTrack inverts it on every step,
 		// the capped Maximum (53) included.
 		[Fact]
 		public void TrackAndSpeedRoundTripWithTheCap()
@@ -113,7 +113,7 @@ namespace ELDENIA.Visualization.Tests
 			}
 		}
 
-		// R1 rule: only a run-speed change of the visualization root moves the track, and a disposed track
+		// Only a run-speed change of the visualization root moves the track, and a disposed track
 		// no longer follows the state service.
 		[Fact]
 		public void TrackIgnoresOtherChangesAndStopsFollowingWhenDisposed()
@@ -133,7 +133,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal(32, track.Value);
 		}
 
-		// C1: the cache renders through the snapshot maker once per view and size (back colour not part of the key),
+		// The cache renders through the snapshot maker once per view and size (back colour not part of the key),
 		// keeps the picture until ResetImages or a new Mesh, and renders the start or end frame as selected.
 		[Fact]
 		public void ImageCacheRendersOncePerViewAndSizeUntilReset()
@@ -166,7 +166,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal(new[] { 2, 2, 2, 20, 0 }, frames);
 		}
 
-		// C1 rules: the renderer gets the mesh position with X and Y negated and Z kept; a failed render is
+		// The renderer gets the mesh position with X and Y negated and Z kept; a failed render is
 		// reported, cached as null, and the next request renders again.
 		[Fact]
 		public void ImageCacheNegatesXYAndRetriesAFailedRender()

@@ -111,8 +111,8 @@ namespace ELDENIA.Visualization.Tests
 			Host.Call(m_tw, "createLibraryFromSourceToolStripMenuItem_Click", Combo, EventArgs.Empty);
 		}
 
-		// T6's source: the example's meshes and images, a skipped bitmap, a text file and a
-		// LibraryInfo.xml (names in other case, one missing file).
+		// A folder to pack into a library: the example's meshes and images, a skipped bitmap, a text
+		// file and a LibraryInfo.xml (names in other case, one missing file).
 		string CreateLibrary()
 		{
 			string dir = Path.Combine(TempDir(), "props");
@@ -129,7 +129,7 @@ namespace ELDENIA.Visualization.Tests
 			return Path.Combine(dir, "props.vlb");
 		}
 
-		// T1: "Meshes" lists the document's own meshes (no application resource, no failed load),
+		// "Meshes" lists the document's own meshes (no application resource, no failed load),
 		// rendered later through the async snapshot; "Textures" are decoded at once.
 		[Fact]
 		public void ProjectSourcesListTheDocumentsMeshesAndTextures()
@@ -152,7 +152,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Equal("Ready", Status);
 		}
 
-		// T2: a typed folder + Enter lists its bitmaps and its .dae files that have a size,
+		// A typed folder + Enter lists its bitmaps and its .dae files that have a size,
 		// numbered among all its files; the folder is kept as recent; a bad path warns once.
 		[Fact]
 		public void TypedFolderListsItsPicturesAndIsKeptAsRecent()
@@ -178,7 +178,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Empty(Thumbs());
 		}
 
-		// T3: "(Browse library...)": the dialog picks the .vlb and its first folder; the folder's
+		// "(Browse library...)": the dialog picks the .vlb and its first folder; the folder's
 		// resources are shown from their stored thumbnails; the library is kept as recent.
 		[Fact]
 		public void BrowsedLibraryFolderShowsItsStoredThumbnails()
@@ -211,7 +211,7 @@ namespace ELDENIA.Visualization.Tests
 				Assert.Equal(new[] { picked.Split('|')[2] }, Recent(restarted, "m_BrowseLibraryItem"));
 		}
 
-		// T4: the XML of a dragged thumbnail (the drag loop itself cannot run headless under Mono)
+		// The XML of a dragged thumbnail (the drag loop itself cannot run headless under Mono)
 		// names its file; a project resource, a disk file or a library resource becomes a
 		// resource of the document.
 		[Fact]
@@ -250,7 +250,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.Contains(file, m_doc.Visualization.Library.GraphicResources);
 		}
 
-		// T5: a scene node template dragged over the source box is linked (a resource is not);
+		// A scene node template dragged over the source box is linked (a resource is not);
 		// dropped, its states are shown, a state with a mesh with its snapshot.
 		[Fact]
 		public void DroppedTemplateShowsItsStates()
@@ -272,7 +272,7 @@ namespace ELDENIA.Visualization.Tests
 			Assert.True(PumpUntil(() => Thumbs()[1].Item2 != null));
 		}
 
-		// T6: with /debug the source box's menu packs the folder into "<name>.vlb", one library
+		// With /debug the source box's menu packs the folder into "<name>.vlb", one library
 		// folder per directory: meshes with their measures, thumbnail and images as dependencies,
 		// then the other bitmaps as textures; LibraryInfo.xml skips and sets units; one report
 		// lists the missing file; a mesh whose image is missing goes in without it.
@@ -305,7 +305,7 @@ namespace ELDENIA.Visualization.Tests
 			}
 		}
 
-		// T7: the preview size sets the thumb width and reloads the source at that size (a repaint
+		// The preview size sets the thumb width and reloads the source at that size (a repaint
 		// does not); thumbs wrap to the width, re-laid out on resize only while the window is
 		// visible; hovering a thumb shows its tooltip; a dropped template is reloaded at the new size.
 		[Fact]
