@@ -50,7 +50,7 @@ namespace ELDENIA.Arena.UI.Visualization
 			this.LargeChange = 5;
 			this.TickFrequency = 1;
 			this.ShowTicks = false;
-			this.ThumbWidth = (int) 7;
+			this.ThumbWidth = 7;
 
       this.DoubleBuffered = true;
 

@@ -99,7 +99,7 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
         #region Construction
 
         public GraphicStyleEditor(EditorWindowsServiceProvider ewsp, ELDENIA.Arena.Logic.BCSceneNodeTemplate obj)
-            : base(ewsp, (BCObjectBase)obj)
+            : base(ewsp, obj)
         {
             InitializeComponent();
             SetStateLabelsByType(obj.Data.Type);
@@ -382,7 +382,6 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
         public ImagePreviewInfo GetStatePreviewByID(string stateID,
                     PreviewImageSizeType imageSize, CameraViewType orientation, Color backColor, bool resetToStartFrame)
         {
-            ImagePreviewInfo info = null;
             SceneNodeState state = DataObject.Data.States[stateID];
             if (state == null) { throw new NullReferenceException(); }
             // This throws KeyNotFoundException if the state was added to the data without passing
@@ -415,9 +414,8 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
                 name2 = null;
             }
             // Create context info
-            info = new ImagePreviewInfo(stateID, name1, name2,
+            return new ImagePreviewInfo(stateID, name1, name2,
                 state.Mesh.ResourceFile.Name, image, m_NamesList1.ToArray(), GetContextNamesL2List(state));
-            return info;
         }
         #endregion
 
@@ -484,10 +482,7 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
 
         private ApplicationGraphicResourceType ConvertSnt2AgrtEnum(SceneNodeType snType)
         {
-            string typeName = snType.ToString();
-            ApplicationGraphicResourceType agrtE = (ApplicationGraphicResourceType)Enum.Parse(typeof(ApplicationGraphicResourceType),
-                                                                                              typeName);
-            return agrtE;
+            return (ApplicationGraphicResourceType)Enum.Parse(typeof(ApplicationGraphicResourceType), snType.ToString());
         }
 
         private void ActivateThumbnails()
@@ -748,8 +743,7 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
         /// </summary>
         private double GetRealScale(int scale)
         {
-            double result = Math.Pow(10, (double)scale / 10);
-            return result;
+            return Math.Pow(10, (double)scale / 10);
         }
 
         /// <summary>
@@ -793,8 +787,7 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
                     StateParams[] operationStates = new StateParams[bcStates.Length];
                     for (int s = 0; s < bcStates.Length; s++)
                     {
-                        BCSceneNodeState bcState = (BCSceneNodeState)bcStates[s];
-                        operationStates[s] = new StateParams(bcState.Data);
+                        operationStates[s] = new StateParams(bcStates[s].Data);
                     }
                     m_ContextRoot.PGWObject.ActionFileToAll(resFile.ID, operationStates, true);
                     m_CurrentContext.Refresh();
@@ -833,8 +826,7 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
                 try
                 {
                     this.Cursor = Cursors.WaitCursor;
-                    string resFileID = resFile.ID;
-                    bcState.PGWObject.ActionFile(resFileID, new StateParams(bcState.Data));
+                    bcState.PGWObject.ActionFile(resFile.ID, new StateParams(bcState.Data));
                     m_CurrentContext.Refresh();
                 }
                 catch (Exception ex)
@@ -884,7 +876,7 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
                     // activation.
                     if ((caseState != null) && (caseState.Value != null) && (caseState.Value.ID != m_CurrentContext.State.ID))
                     {
-                        caseState = new Application_CurrentObject((BCBase)m_CurrentContext.BcState, this);
+                        caseState = new Application_CurrentObject(m_CurrentContext.BcState, this);
                         caseState.IgnoreSender(this);
                         ssp.SetState(caseState);  // update the current context in Properties Window
                     }
@@ -1430,7 +1422,7 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
             {
                 // History is enabled only while the simulation is stopped, which matches the
                 // editor's registration condition.
-                return asp.IsSimulationStopped() && true;
+                return asp.IsSimulationStopped();
             }
         }
 

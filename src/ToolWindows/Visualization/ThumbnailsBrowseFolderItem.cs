@@ -60,9 +60,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization
 				// Set before the child navigates, so the child sees the source list as already
 				// updated.
 				sourceListUpdated = true;
-				string selectedPath = m_browser.SelectedPath;
-				ThumbnailsNavigationItem newThumnailsItem = AddChild(selectedPath);
-				navigationStatus = newThumnailsItem.Navigate(ref sourceListUpdated, out selectedItemText, out thumbs);
+				navigationStatus = AddChild(m_browser.SelectedPath).Navigate(ref sourceListUpdated, out selectedItemText, out thumbs);
 			}
 
 			return navigationStatus;

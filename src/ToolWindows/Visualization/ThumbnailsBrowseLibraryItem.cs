@@ -102,7 +102,6 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization
 			string[] libIDs = m_RecentList.ToArray();
 			if (libIDs != null)
 			{
-				object rootObject = ((DataAccessPort)CDataAccessServiceProvider.Instance.DocumentPort).DocumentRoot;
 				List<ThumbnailsLibraryClassItem> libraryItems = new List<ThumbnailsLibraryClassItem>();
 				foreach (string libID in libIDs)
 				{
@@ -146,7 +145,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization
 			public ThumbnailsLibraryRecentItemsList(int depth)
 			{
 				m_capacity = depth;
-				m_visualization = (ELDENIA.Arena3D.Design.Visualization)((BCObjectBase)((DataAccessPort)CDataAccessServiceProvider.Instance.DocumentPort).DocumentRoot).Data;
+				m_visualization = (ELDENIA.Arena3D.Design.Visualization)((DataAccessPort)CDataAccessServiceProvider.Instance.DocumentPort).DocumentRoot.Data;
 				Deserialize();
 			}
 

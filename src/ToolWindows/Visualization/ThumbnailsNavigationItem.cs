@@ -101,7 +101,6 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization
 				}
 
 				List<ThumbInfo> thumbList = new List<ThumbInfo>();
-				ThumbInfo t;
 				
 				// add previews
 				FileInfo[] filesInfo = di.GetFiles();
@@ -130,14 +129,12 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization
 							// size.
 							if (prevInfo.Size != null && prevInfo.Size > 0.0)
 							{
-								t = new ThumbInfo(fi.Name, fi.FullName, "E", tooltip);
-								thumbList.Add(t);
+								thumbList.Add(new ThumbInfo(fi.Name, fi.FullName, "E", tooltip));
 							}
 						}
 						else if (GraphicResourceProvider.BITMAP_EXTENSIONS_SUPPORTED.Any<string>(s => ext == s))
 						{
-							t = new ThumbInfo(fi.Name, fi.FullName, "E", tooltip);
-							thumbList.Add(t);
+							thumbList.Add(new ThumbInfo(fi.Name, fi.FullName, "E", tooltip));
 						}
 					}
 					thumbs = thumbList.ToArray();

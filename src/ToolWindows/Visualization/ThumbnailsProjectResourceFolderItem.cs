@@ -67,9 +67,8 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization
 
 			// Create the thumbnails.
 			List<ThumbInfo> tempThumbs = new List<ThumbInfo>();
-			ThumbInfo tempThumb;
 
-			ELDENIA.Arena3D.Design.Visualization docVisualization = (ELDENIA.Arena3D.Design.Visualization)((BCObjectBase)((DataAccessPort)CDataAccessServiceProvider.Instance.DocumentPort).DocumentRoot).Data;
+			ELDENIA.Arena3D.Design.Visualization docVisualization = (ELDENIA.Arena3D.Design.Visualization)((DataAccessPort)CDataAccessServiceProvider.Instance.DocumentPort).DocumentRoot.Data;
 			Library library = docVisualization.Library;
 
 			// Create string used for the tooltip.
@@ -86,8 +85,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization
 					if (!lpb.IsApplicationResource && m_libraryPathType == lpb.Type && !lpb.ExistLoadError)
 					{
 						toolTip = string.Format(TOOLTIP_FORMATTER, i++, lpb.Name, lpb.NumberOfFrames);
-						tempThumb = new ThumbInfo(lpb.Name, lpb.ID, "R", toolTip);
-						tempThumbs.Add(tempThumb);
+						tempThumbs.Add(new ThumbInfo(lpb.Name, lpb.ID, "R", toolTip));
 					}
 				}
 

@@ -278,7 +278,6 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
 			foreach(var item in cbSourcePath.Items) {
 				widestItemWidth = Math.Max(widestItemWidth, TextRenderer.MeasureText(item.ToString(), cbFont).Width);
 			}
-			cbFont = null;
 			cbSourcePath.DropDownWidth = widestItemWidth + 15;
 
 			cbSourcePath.ResumeLayout();
@@ -486,8 +485,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
 			// the status bar and the total.
 			if( thumbsToBeLoadedCount > 0 && thumbsLoadedCount < (thumbsToBeLoadedCount - 1) ) {
 				this.thumbsLoadedCount++;
-				string strInfo = String.Format(STATUS_BAR_PROGRESS_FORMATTER, thumbsLoadedCount + 1, thumbsToBeLoadedCount);
-				StatusBarServiceProvider.Instance.StatusPanel.Text = strInfo;
+				StatusBarServiceProvider.Instance.StatusPanel.Text = String.Format(STATUS_BAR_PROGRESS_FORMATTER, thumbsLoadedCount + 1, thumbsToBeLoadedCount);
 			} else {
 				StatusBarServiceProvider.Instance.ResetStatus();
                 thumbsToBeLoadedCount = 0;
@@ -502,9 +500,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
 			// Snapshot callbacks may arrive off the UI thread; the call is re-posted to the main
 			// window so the thumbnail control is only touched on the UI thread.
 			if( m_mainWin.InvokeRequired ) {
-				// The lambda ignores its arguments and re-calls with the captured id and image;
-				// both are the same values.
-				m_mainWin.BeginInvoke( new Action<string, Image>( (_id, _img) => ImageLoadedCallbackInternal( imageID, img ) ), imageID, img );
+				m_mainWin.BeginInvoke( new Action<string, Image>( ImageLoadedCallbackInternal ), imageID, img );
 			} else {
 				teThumbnailsCtrl.UpdateItem( imageID, img );
 				UpdateStatusBarProgress();
