@@ -29,7 +29,7 @@ using ELDENIA.Arena.UI.Visualization;
 
 namespace ELDENIA.Arena.UI.Editors.Visualization
 {
-    [EditorWndAttribute("GraphicStyleEditor", "ELDENIA.Arena3D.Design.SceneNodeTemplate", "service.ArenaServiceProvider.IsSimulationStopped", false, "Edit")]
+    [EditorWndAttribute(EditorWindowID, "ELDENIA.Arena3D.Design.SceneNodeTemplate", "service.ArenaServiceProvider.IsSimulationStopped", false, "Edit")]
     public class GraphicStyleEditor : EditorWindow, INavigationService, IActionHistoryContext
     {
         #region Public Members
@@ -1206,7 +1206,7 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
                 }
 
                 // checking data
-                if (dragArgs.Data.GetDataPresent("Coliseum:ThumbInfo:1.0"))
+                if (dragArgs.Data.GetDataPresent(Thumbnails.DATA_FORMAT))
                 {
                     // The drop format is checked outside the progress callback, but the file
                     // lookup and the assignment run inside it. Exceptions thrown there, such as a
@@ -1214,7 +1214,7 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
                     // the catch below.
                     ELDENIA.ADK.UI.CProgress.ShowLabel(CServiceManager.Instance.ApplicationResourceReader.GetString("", "PGWSceneNodeTemplateRoot.AssigningImage"), p => 
                         {
-                            string xmlThumbInfo = dragArgs.Data.GetData("Coliseum:ThumbInfo:1.0") as string;
+                            string xmlThumbInfo = dragArgs.Data.GetData(Thumbnails.DATA_FORMAT) as string;
                             if (args.ApplyToAll)
                             {
                                 UpdateAllStatesGraphics(xmlThumbInfo);
@@ -1292,10 +1292,10 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
             {
                 if (!string.IsNullOrEmpty(args.Item))
                 {
-                    if (args.DragArgs.Data.GetDataPresent("Coliseum:ThumbInfo:1.0"))
+                    if (args.DragArgs.Data.GetDataPresent(Thumbnails.DATA_FORMAT))
                     {
                         // check if the drop data is our XML format
-                        string xmlThumbInfo = args.DragArgs.Data.GetData("Coliseum:ThumbInfo:1.0") as string;
+                        string xmlThumbInfo = args.DragArgs.Data.GetData(Thumbnails.DATA_FORMAT) as string;
                         string sourceFileName = Thumbnails.GetSourceFileName(xmlThumbInfo);
                         ResourceType rtype = GraphicResourceProvider.GetResourceTypeByFileExtension(sourceFileName);
                         if (rtype == ResourceType.Image)

@@ -389,8 +389,7 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
             // Needs no selection, because the target is every state.
             if (!ReadOnly && DragOverItem != null)
             {
-                // "A" = all images/states
-                DragItemArgs args = new DragItemArgs("A", e);
+                DragItemArgs args = new DragItemArgs(DragItemArgs.ID_APPLY_TO_ALL, e);
                 DragOverItem(this, args);
             }
             else
@@ -403,7 +402,7 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
         {
             if (!ReadOnly && DragDropItem != null)
             {
-                DragItemArgs args = new DragItemArgs("A", e);
+                DragItemArgs args = new DragItemArgs(DragItemArgs.ID_APPLY_TO_ALL, e);
                 DragDropItem(this, args);
             }
         }

@@ -67,7 +67,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization
 				}
 
 				thumbs = new ThumbInfo[1];
-				thumbs[0] = new ThumbInfo(m_lib, m_lib, "L", null);
+				thumbs[0] = new ThumbInfo(m_lib, m_lib, ThumbInfo._LIBRARYFOLDER, null);
 			}
 
 			return true;

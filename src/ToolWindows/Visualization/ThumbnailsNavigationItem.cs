@@ -129,12 +129,12 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization
 							// size.
 							if (prevInfo.Size != null && prevInfo.Size > 0.0)
 							{
-								thumbList.Add(new ThumbInfo(fi.Name, fi.FullName, "E", tooltip));
+								thumbList.Add(new ThumbInfo(fi.Name, fi.FullName, ThumbInfo._PROJECT, tooltip));
 							}
 						}
 						else if (GraphicResourceProvider.BITMAP_EXTENSIONS_SUPPORTED.Any<string>(s => ext == s))
 						{
-							thumbList.Add(new ThumbInfo(fi.Name, fi.FullName, "E", tooltip));
+							thumbList.Add(new ThumbInfo(fi.Name, fi.FullName, ThumbInfo._PROJECT, tooltip));
 						}
 					}
 					thumbs = thumbList.ToArray();

@@ -85,7 +85,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization
 					if (!lpb.IsApplicationResource && m_libraryPathType == lpb.Type && !lpb.ExistLoadError)
 					{
 						toolTip = string.Format(TOOLTIP_FORMATTER, i++, lpb.Name, lpb.NumberOfFrames);
-						tempThumbs.Add(new ThumbInfo(lpb.Name, lpb.ID, "R", toolTip));
+						tempThumbs.Add(new ThumbInfo(lpb.Name, lpb.ID, ThumbInfo._RESOURCE, toolTip));
 					}
 				}
 
