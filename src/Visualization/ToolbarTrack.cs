@@ -60,7 +60,7 @@ namespace ELDENIA.Arena.UI.Visualization
       this.ShowItemToolTips = true;
 			this.ToolTipTextNeeded += new Telerik.WinControls.ToolTipTextNeededEventHandler(this.ToolbarTrack_ToolTipTextNeeded);
 
-			//add the handler for ObjectModofied that will update the speed
+			//add the handler for ObjectModified that will update the speed
 			m_ssp.SubscribeState(ObjectModifiedStateChange, typeof(DataAccess_ObjectModified));
 
 			// Initialize the run speed value

@@ -870,15 +870,15 @@ namespace ELDENIA.Arena.UI.Editors.Visualization
             {
                 if (!m_InitFlag && m_CurrentContext.State != null)
                 {
-                    Application_CurrentObject caseState = ssp.GetState(typeof(Application_CurrentObject)) as Application_CurrentObject;
+                    Application_CurrentObject currentObject = ssp.GetState(typeof(Application_CurrentObject)) as Application_CurrentObject;
                     // The current object is replaced only when it points to something other than
                     // this editor's state, which avoids repeated SetState calls on every
                     // activation.
-                    if ((caseState != null) && (caseState.Value != null) && (caseState.Value.ID != m_CurrentContext.State.ID))
+                    if ((currentObject != null) && (currentObject.Value != null) && (currentObject.Value.ID != m_CurrentContext.State.ID))
                     {
-                        caseState = new Application_CurrentObject(m_CurrentContext.BcState, this);
-                        caseState.IgnoreSender(this);
-                        ssp.SetState(caseState);  // update the current context in Properties Window
+                        currentObject = new Application_CurrentObject(m_CurrentContext.BcState, this);
+                        currentObject.IgnoreSender(this);
+                        ssp.SetState(currentObject);  // update the current context in Properties Window
                     }
                 }
             }

@@ -83,7 +83,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization
 		/// </summary>
 		public override bool Navigate(ref bool sourceListUpdated, out string selectedItemText, out ThumbInfo[] thumbs)
 		{
-			bool schouldUpdateList = false;
+			bool shouldUpdateList = false;
 			thumbs = null;
 			selectedItemText = m_path;
 
@@ -139,7 +139,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization
 					}
 					thumbs = thumbList.ToArray();
 				}
-				schouldUpdateList = true;
+				shouldUpdateList = true;
 			}
 			else
 			{
@@ -147,7 +147,7 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization
 				sourceListUpdated = false;
 				CReports.ReportInfo("Invalid source folder path", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
-			return schouldUpdateList;				
+			return shouldUpdateList;				
 		}
 	}
 }

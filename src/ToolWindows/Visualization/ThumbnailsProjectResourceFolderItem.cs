@@ -78,14 +78,14 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization
 			int i = 1;
 			if (library.GraphicResources.Count > 0)
 			{
-				foreach (ResourceFile lpb in library.GraphicResources)
+				foreach (ResourceFile resFile in library.GraphicResources)
 				{
 					// Application resources, resources of the other type and resources that failed
 					// to load are left out.
-					if (!lpb.IsApplicationResource && m_libraryPathType == lpb.Type && !lpb.ExistLoadError)
+					if (!resFile.IsApplicationResource && m_libraryPathType == resFile.Type && !resFile.ExistLoadError)
 					{
-						toolTip = string.Format(TOOLTIP_FORMATTER, i++, lpb.Name, lpb.NumberOfFrames);
-						tempThumbs.Add(new ThumbInfo(lpb.Name, lpb.ID, ThumbInfo._RESOURCE, toolTip));
+						toolTip = string.Format(TOOLTIP_FORMATTER, i++, resFile.Name, resFile.NumberOfFrames);
+						tempThumbs.Add(new ThumbInfo(resFile.Name, resFile.ID, ThumbInfo._RESOURCE, toolTip));
 					}
 				}
 

@@ -777,13 +777,13 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
             if (files != null && files.Count > 0)
             {
                 int resourcesCount = 0;
-                var dae_MeshesFiles = from lfi in lfis
+                var meshFiles = from lfi in lfis
                                 where !lfi.Ignore && lfi.File != null
                                 join ext in GraphicResourceProvider.MESH_EXTENSIONS_SUPPORTED on lfi.File.Extension.ToLower() equals ext
                                 select lfi;
 
                 LibraryFolder libFolder = null;
-                foreach (LibFileInfo lfi in dae_MeshesFiles)
+                foreach (LibFileInfo lfi in meshFiles)
                 {
                     // Library folder name is the file's folder relative to the parent of the root,
                     // with separators turned into spaces, e.g. "models\sub" becomes "models sub".
@@ -840,12 +840,12 @@ namespace ELDENIA.Arena.UI.ToolWindows.Visualization {
 
                 // Only files left after the mesh pass are offered here, so textures already pulled
                 // in as mesh dependencies are skipped.
-                var arrFiles = from kvp in files
+                var bitmapFiles = from kvp in files
                                where !kvp.Value.Ignore && kvp.Value.File != null
                                 join ext in GraphicResourceProvider.BITMAP_EXTENSIONS_SUPPORTED on kvp.Value.File.Extension.ToLower() equals ext
                                  select kvp;
                 
-                foreach (var kvp in arrFiles)
+                foreach (var kvp in bitmapFiles)
                 {
                     string folderName = kvp.Value.File.DirectoryName.Replace(Path.GetDirectoryName(di.FullName) + Path.DirectorySeparatorChar, "").Replace(Path.DirectorySeparatorChar, ' ');
                     if (libDoc.IsLibraryFolderNameUnique(null, folderName))
